@@ -66,11 +66,11 @@ namespace KBiUsrrdBD
                 result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return result == null ? DBNull.Value : result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may have applied the delta already, so it is not sent again.
                 InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result == null ? DBNull.Value : result;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -293,12 +293,14 @@ namespace KBiUsrrdBD
         }
         /// <summary>
         /// Stores the endpoint values so a reconnect can reuse them, and replaces com with a new
-        /// channel without closing the previous one.
+        /// channel after aborting the previous one.
         /// </summary>
         public void Set_Appserver(String valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             ServiceWrapper<ServiceReference.IKBiUsrrdWCF> conex = new ServiceWrapper<ServiceReference.IKBiUsrrdWCF>(valueA, valueB);
             com = conex.Channel;
         }
@@ -556,13 +558,11 @@ namespace KBiUsrrdBD
                 pDataOUT = pDataOut3;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may have run the statement already, so it is not sent again.
                 InicializaServer();
-                pDataIn2 = (object[])pDataIN;
-                result = com.EjecutarSQL(pDataIn2, out var pDataOut4, out pStError);
-                pDataOUT = pDataOut4;
-                return result;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
