@@ -37,8 +37,8 @@ namespace KBiUsrrdBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
         /// <summary>
         /// Shown to the user whenever a call fails for lack of connection or a timeout and is not
         /// retried, so the user logs in again.
@@ -283,7 +283,7 @@ namespace KBiUsrrdBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // A dropped login returns 0 here rather than throwing, so the caller then retries on a
             // channel that may still be dead; only a result of 1 stops the replay with the
             // server's error text.
@@ -297,8 +297,8 @@ namespace KBiUsrrdBD
         /// </summary>
         public void Set_Appserver(String valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = valueA;
+            g_port = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
             ServiceWrapper<ServiceReference.IKBiUsrrdWCF> conex = new ServiceWrapper<ServiceReference.IKBiUsrrdWCF>(valueA, valueB);
