@@ -373,22 +373,22 @@ namespace KBiUsrrdBD
         {
             // A COM Null becomes { "" } so the service always receives an array; any non-array
             // value fails the cast before the try and is not turned into a COMException.
-            object[] pDataIn2;
+            object[] data_in;
             if (pDataIN is DBNull)
             {
-                pDataIn2 = new object[1];
-                pDataIn2[0] = "";
+                data_in = new object[1];
+                data_in[0] = "";
             }
             else
             {
-                pDataIn2 = (object[])pDataIN;
+                data_in = (object[])pDataIN;
             }
 
             try
             {
 
-                int result = com.Generic(pDataIn2, out var g_data_out);
-                pDataOUT = g_data_out;
+                int result = com.Generic(data_in, out var data_out);
+                pDataOUT = data_out;
                 return result;
             }
             catch (FaultException e)
@@ -537,13 +537,13 @@ namespace KBiUsrrdBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pDataIn2;
+            object[] data_in;
             int result;
             try
             {
-                pDataIn2 = (object[])pDataIN;
-                result = com.EjecutarSQL(pDataIn2, out var pDataOut2, out pStError);
-                pDataOUT = pDataOut2;
+                data_in = (object[])pDataIN;
+                result = com.EjecutarSQL(data_in, out var data_out, out pStError);
+                pDataOUT = data_out;
                 return result;
             }
             catch (FaultException e)
@@ -553,9 +553,9 @@ namespace KBiUsrrdBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                pDataIn2 = (object[])pDataIN;
-                result = com.EjecutarSQL(pDataIn2, out var pDataOut3, out pStError);
-                pDataOUT = pDataOut3;
+                data_in = (object[])pDataIN;
+                result = com.EjecutarSQL(data_in, out var data_out, out pStError);
+                pDataOUT = data_out;
                 return result;
             }
             catch (TimeoutException e)
