@@ -89,7 +89,7 @@ namespace KBiUsrrdBD
                 Params = "";
 
             object[] _params;
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 _params = (object[])Params;
             }
@@ -413,8 +413,7 @@ namespace KBiUsrrdBD
         {
             try
             {
-                DateTime result = com.BuscarFechaServidor();
-                return result;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -438,7 +437,7 @@ namespace KBiUsrrdBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg)            ;
+                com.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException e)
             {
@@ -489,8 +488,7 @@ namespace KBiUsrrdBD
             try
             {
                 object[] data_in = (object[])pDataIN;
-                int result = com.GenerarRMT(data_in);
-                return result;
+                return com.GenerarRMT(data_in);
             }
             catch (FaultException e)
             {
